@@ -9,7 +9,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using GALVAZA.Mobile.DataAccess;
 
 namespace GALVAZA.Mobile

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
-using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Net;
 using Android.OS;
-using Android.Preferences;
-using Android.Provider;
 using Android.Content.Res;
 using System.Json;
 using SQLite;
 using GALVAZA.Mobile.Models;
-using GALVAZA.Mobile.Extensions.DataBindings.Lists;
 using GALVAZA.Mobile.Extensions;
 using System.Diagnostics;
 
@@ -79,7 +72,7 @@ namespace GALVAZA.Mobile.DataAccess
         {
             if (!_initialized)
             {
-                DatabaseVersion DbVersion = GALVAZAMobileApplication.App.GALVAZARepository.GetModelData<DatabaseVersion>().Values.FirstOrDefault();
+                DatabaseVersion DbVersion = GALVAZAMobileApplication.App.GALVAZARepository.GetModels<DatabaseVersion>().Values.FirstOrDefault();
                 if (DbVersion == null || DbVersion.Version < Database.DatabaseVersion)
                 {
                     Utility.LogInfo("****************** New Database Version: " + Database.DatabaseVersion);

@@ -1,0 +1,7 @@
+namespace GALVAZA.Mobile.Models
+{
+	public interface IModelId
+	{
+		int Id { get; set; }
+	}
+}

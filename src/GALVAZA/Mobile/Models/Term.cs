@@ -1,0 +1,6 @@
+namespace GALVAZA.Mobile.Models
+{
+	public class Term : ModelGrouping
+	{
+	}
+}
