@@ -105,10 +105,10 @@ namespace SQLite
         /// <summary>
         /// Deletes the row that has the object's primary key.
         /// </summary>
-        public int Delete<T>(T obj)
+        public int Delete(object obj)
         {
-            var key = Columns(typeof(T)).First(IsKey);
-            return Execute("delete from " + Quote(typeof(T).Name) + " where " + Quote(key.Name) + " = @p0", key.GetValue(obj, null));
+            var key = Columns(obj.GetType()).First(IsKey);
+            return Execute("delete from " + Quote(obj.GetType().Name) + " where " + Quote(key.Name) + " = @p0", key.GetValue(obj, null));
         }
 
         private int Execute(string sql, params object[] args)

@@ -36,8 +36,8 @@ namespace GALVAZA.Mobile.DataAccess
             }
         }
 
-        private static List<Port> _allPortModels = new List<Port>();
-        private static List<Tariff> _allTariffModels = new List<Tariff>();
+        private static List<Port> _allPortModels = null;
+        private static List<Tariff> _allTariffModels = null;
 
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace GALVAZA.Mobile.DataAccess
             sw.Start();
 
             IEnumerable<Port> resultQuery = new List<Port>();
-            // Null means the cache was invalidated. An empty list is not null, so it is returned
+            // Null means the cache is unread or was invalidated. An empty list is not null, so it is returned
             // as it is and no read is done.
             if (_allPortModels == null)
             {
@@ -540,7 +540,7 @@ namespace GALVAZA.Mobile.DataAccess
             {
                 foreach (T delete in Deletes)
                 {
-                    this.Delete<T>(delete);
+                    this.Delete(delete);
                 }
             }
         }
