@@ -130,9 +130,9 @@ namespace GALVAZA.Mobile.DataAccess
         /// Looks up one record by group and code. Returns null when the group holds no record with
         /// that code.
         /// </summary>
-        public T GetModel<T>(string Type, string Code) where T : class,Models.IModelGrouping, new()
+        public T GetModel<T>(string Group, string Code) where T : class,Models.IModelGrouping, new()
         {
-            IDictionary<string, T> models = this.GetModels<T>(Type);
+            IDictionary<string, T> models = this.GetModels<T>(Group);
             if (models.ContainsKey(Code))
             {
                 return models[Code];
