@@ -216,7 +216,7 @@ namespace GALVAZA.Mobile.DataAccess
             Stopwatch sw = new Stopwatch();
             sw.Start();
 
-            IEnumerable<Port> resultQuery = new List<Port>();
+            IEnumerable<Port> resultQuery;
             // Null means the cache is unread or was invalidated. An empty list is not null, so it is returned
             // as it is and no read is done.
             if (_allPortModels == null)
@@ -262,7 +262,7 @@ namespace GALVAZA.Mobile.DataAccess
             Stopwatch sw = new Stopwatch();
             sw.Start();
 
-            IEnumerable<Tariff> resultQuery = new List<Tariff>();
+            IEnumerable<Tariff> resultQuery;
             if (_allTariffModels == null)
             {
                 Utility.LogInfo("Reading Data!!!");
@@ -307,7 +307,7 @@ namespace GALVAZA.Mobile.DataAccess
             Stopwatch sw = new Stopwatch();
             sw.Start();
             String TypeString = typeof(T).ToString();
-            List<T> resultList = new List<T>();
+            List<T> resultList;
 
             IEnumerable<T> resultQuery;
 
@@ -347,8 +347,7 @@ namespace GALVAZA.Mobile.DataAccess
             String TypeString = typeof(T).ToString();
             Utility.LogInfo("GetModels: " + TypeString);
                        
-            Dictionary<int, T> modelQueryResults = new Dictionary<int, T>();
-            modelQueryResults = this.Table<T>().ToDictionary(i => i.Id);
+            Dictionary<int, T> modelQueryResults = this.Table<T>().ToDictionary(i => i.Id);
 
             Utility.LogInfo("DB LOOKUP");
             
@@ -430,7 +429,7 @@ namespace GALVAZA.Mobile.DataAccess
             }
             foreach (T item in RemoveItems)
             {
-                if (models.ContainsKey(item.GetGroup()) && models.ContainsKey(item.GetGroup()) && models[item.GetGroup()].ContainsKey(item.GetCode()))
+                if (models.ContainsKey(item.GetGroup()) && models[item.GetGroup()].ContainsKey(item.GetCode()))
                 {
                     // The stored instance is deleted, not the passed one, because the stored one
                     // carries the real Id.
@@ -507,7 +506,7 @@ namespace GALVAZA.Mobile.DataAccess
                 {
                     if (!item1Value.Equals(item2Value))
                     {
-                        Utility.LogInfo(reflectedProperties[prop].GetValue(item1, null) + " != " + reflectedProperties[prop].GetValue(item2, null));
+                        Utility.LogInfo(item1Value + " != " + item2Value);
                         return true;
                     }
 
