@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using SQLite3 = SQLite.SQLite3;
 
 namespace SQLite
 {
